@@ -2,7 +2,7 @@ using System.Windows;
 
 namespace ImageResizer
 {
-    public sealed class App : System.Windows.Application
+    public sealed partial class App : System.Windows.Application
     {
         /// <summary>
         /// Startup relies entirely on the generated XAML setup; no extra initialization is done

@@ -171,6 +171,25 @@ namespace ImageResizer
             }
         }
 
+        private void buttonBrowse_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            try
+            {
+                Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog();
+                dialog.Multiselect = true;
+                dialog.Filter = "Images|*.bmp;*.gif;*.jpg;*.jpeg;*.png;*.tif;*.tiff";
+                if (dialog.ShowDialog(this) == true)
+                {
+                    files = dialog.FileNames;
+                    PathTextBox.Text = string.Join("; ", files);
+                }
+            }
+            catch (Exception ex)
+            {
+                StatusLabel.Content = "Error";
+            }
+        }
+
         private void buttonConvert_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             try
