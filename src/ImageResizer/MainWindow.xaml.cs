@@ -102,8 +102,8 @@ namespace ImageResizer
                     {
                         // In pixel mode, these values are the bounds handed to ResizeAndSave; the
                         // text is parsed as a double and truncated toward zero.
-                        height = (int)double.Parse(WidthTextBox.Text);
-                        width = (int)double.Parse(HeightTextBox.Text);
+                        width = (int)double.Parse(WidthTextBox.Text);
+                        height = (int)double.Parse(HeightTextBox.Text);
                     }
                     else
                     {
