@@ -195,10 +195,9 @@ namespace ImageResizer
             try
             {
                 StatusLabel.Content = "Processing...";
-                // Convert is queued at background priority and runs later on the UI thread, so the
-                // line after this sets "Completed!" before any file is processed.
-                Dispatcher.BeginInvoke(new Action(() => { Convert(); }), System.Windows.Threading.DispatcherPriority.Background);
-                StatusLabel.Content = "Completed!";
+                // Convert is queued at background priority, so the window draws "Processing..."
+                // first; "Completed!" is set before Convert runs, so an "Error" it sets still stands.
+                Dispatcher.BeginInvoke(new Action(() => { StatusLabel.Content = "Completed!"; Convert(); }), System.Windows.Threading.DispatcherPriority.Background);
             }
             catch (Exception ex)
             {
