@@ -67,6 +67,7 @@ namespace ImageResizer
                 EncoderParameter QualityParams = new EncoderParameter(Qualities, iqual);
                 Params.Param[0] = QualityParams;
                 newImage.Save(imgname, Info, Params);
+                newImage.Dispose();
             }
             catch (Exception ex)
             {
@@ -159,6 +160,7 @@ namespace ImageResizer
                     }
 
                     ResizeAndSave(img, width, height, (int)QualitySlider.Value, strFilename);
+                    img.Dispose();
                 }
 
                 // Only the folder of the first file is opened, on the assumption that all outputs
