@@ -5,12 +5,12 @@ namespace ImageResizer
 {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-    internal sealed class Resources2
+    internal sealed class Resources
     {
         private static global::System.Resources.ResourceManager resourceMan;
         private static global::System.Globalization.CultureInfo resourceCulture;
 
-        internal Resources2()
+        internal Resources()
         {
         }
 
@@ -21,7 +21,7 @@ namespace ImageResizer
             {
                 if (object.Equals(null, resourceMan))
                 {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("SK_Image_Resizer.Properties.Resources", typeof(Resources2).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("SK_Image_Resizer.Properties.Resources", typeof(Resources).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;
