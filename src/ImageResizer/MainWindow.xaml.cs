@@ -22,7 +22,7 @@ namespace ImageResizer
         public MainWindow()
         {
             InitializeComponent();
-            MessageBoxResult result = MessageBox.Show(this, "PELBEZA Image Resizer requires .NET Framework 4 to work.", "Information", MessageBoxButton.OK, MessageBoxImage.Information);
+            MessageBox.Show(this, "PELBEZA Image Resizer requires .NET Framework 4 to work.", "Information", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
         public void ResizeAndSave(Bitmap img, int width, int height, int iqual, string imgname)
@@ -34,8 +34,8 @@ namespace ImageResizer
 
                 // Width and height are upper bounds; the smaller factor wins so the aspect ratio
                 // is kept. Example: 4000x3000 into 800x800 gives min(0.2, 0.267)=0.2, so 800x600.
-                float wMod = (float)width / (float)maxWidth;
-                float hMod = (float)height / (float)maxHeight;
+                float wMod = (float)width / maxWidth;
+                float hMod = (float)height / maxHeight;
 
                 float ratio = Math.Min(wMod, hMod);
 
@@ -56,10 +56,8 @@ namespace ImageResizer
                     graphics.DrawImage(img, 0, 0, newWidth, newHeight);
                 }
 
-                ImageFormat ImageFormat = ImageFormat.Jpeg;
-
                 //Save image
-                ImageCodecInfo Info = GetImageDecoders(ImageFormat);
+                ImageCodecInfo Info = GetImageDecoders(ImageFormat.Jpeg);
                 System.Drawing.Imaging.Encoder Qualities = System.Drawing.Imaging.Encoder.Quality;
                 EncoderParameters Params = new EncoderParameters(1);
                 // The quality comes from the slider as an int from 1 to 100 and is passed as the
@@ -98,7 +96,7 @@ namespace ImageResizer
                     int width;
                     int height;
 
-                    //SComputing Image Dimensions
+                    //Computing Image Dimensions
                     if (PixelsRadio.IsChecked == true)
                     {
                         // In pixel mode, these values are the bounds handed to ResizeAndSave; the
