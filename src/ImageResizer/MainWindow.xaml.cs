@@ -25,24 +25,24 @@ namespace ImageResizer
             MessageBox.Show(this, "PELBEZA Image Resizer requires .NET Framework 4 to work.", "Information", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
-        public void ResizeAndSave(Bitmap img, int width, int height, int iqual, string imgname)
+        public void ResizeAndSave(Bitmap img, int width, int height, int quality, string outputPath)
         {
             try
             {
-                int maxWidth = img.Width;
-                int maxHeight = img.Height;
+                int originalWidth = img.Width;
+                int originalHeight = img.Height;
 
                 // Width and height are upper bounds; the smaller factor wins so the aspect ratio
                 // is kept. Example: 4000x3000 into 800x800 gives min(0.2, 0.267)=0.2, so 800x600.
-                float wMod = (float)width / maxWidth;
-                float hMod = (float)height / maxHeight;
+                float wMod = (float)width / originalWidth;
+                float hMod = (float)height / originalHeight;
 
                 float ratio = Math.Min(wMod, hMod);
 
                 // The cast truncates, so a result below one pixel becomes zero and the Bitmap
                 // constructor throws, which the catch below reports as an error.
-                int newWidth = (int)(maxWidth * ratio);
-                int newHeight = (int)(maxHeight * ratio);
+                int newWidth = (int)(originalWidth * ratio);
+                int newHeight = (int)(originalHeight * ratio);
 
                 Bitmap newImage = new Bitmap(newWidth, newHeight, PixelFormat.Format32bppArgb);
 
@@ -62,9 +62,9 @@ namespace ImageResizer
                 EncoderParameters Params = new EncoderParameters(1);
                 // The quality comes from the slider as an int from 1 to 100 and is passed as the
                 // JPEG encoder's quality parameter.
-                EncoderParameter QualityParams = new EncoderParameter(Qualities, iqual);
+                EncoderParameter QualityParams = new EncoderParameter(Qualities, quality);
                 Params.Param[0] = QualityParams;
-                newImage.Save(imgname, Info, Params);
+                newImage.Save(outputPath, Info, Params);
                 newImage.Dispose();
             }
             catch (Exception ex)
@@ -90,7 +90,7 @@ namespace ImageResizer
                     // format, and is prefixed with "R-" in the same folder, so the original is not
                     // overwritten.
                     var fileName = Path.GetFileNameWithoutExtension(files[i]) + ".JPG";
-                    var strFilename = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(files[i]), "R-" + fileName));
+                    var outputPath = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(files[i]), "R-" + fileName));
                     Bitmap img = new Bitmap(filePath);
 
                     int width;
@@ -157,7 +157,7 @@ namespace ImageResizer
                         height = img.Height * PercentScale / 100;
                     }
 
-                    ResizeAndSave(img, width, height, (int)QualitySlider.Value, strFilename);
+                    ResizeAndSave(img, width, height, (int)QualitySlider.Value, outputPath);
                     img.Dispose();
                 }
 
