@@ -108,39 +108,39 @@ namespace ImageResizer
                     {
                         int PercentScale = 100;
 
-                        if (UnitComboBox.SelectedIndex == 0)
+                        if (PercentageComboBox.SelectedIndex == 0)
                         {
                             PercentScale = 100;
                         }
-                        else if (UnitComboBox.SelectedIndex == 1)
+                        else if (PercentageComboBox.SelectedIndex == 1)
                         {
                             PercentScale = 90;
                         }
-                        else if (UnitComboBox.SelectedIndex == 2)
+                        else if (PercentageComboBox.SelectedIndex == 2)
                         {
                             PercentScale = 80;
                         }
-                        else if (UnitComboBox.SelectedIndex == 3)
+                        else if (PercentageComboBox.SelectedIndex == 3)
                         {
                             PercentScale = 70;
                         }
-                        else if (UnitComboBox.SelectedIndex == 4)
+                        else if (PercentageComboBox.SelectedIndex == 4)
                         {
                             PercentScale = 60;
                         }
-                        else if (UnitComboBox.SelectedIndex == 5)
+                        else if (PercentageComboBox.SelectedIndex == 5)
                         {
                             PercentScale = 50;
                         }
-                        else if (UnitComboBox.SelectedIndex == 6)
+                        else if (PercentageComboBox.SelectedIndex == 6)
                         {
                             PercentScale = 40;
                         }
-                        else if (UnitComboBox.SelectedIndex == 7)
+                        else if (PercentageComboBox.SelectedIndex == 7)
                         {
                             PercentScale = 30;
                         }
-                        else if (UnitComboBox.SelectedIndex == 8)
+                        else if (PercentageComboBox.SelectedIndex == 8)
                         {
                             // The Custom entry reads a whole-number percentage; non-numeric text
                             // throws here and stops the rest of the batch.
@@ -213,9 +213,9 @@ namespace ImageResizer
                 HeightTextBox.IsEnabled = false;
                 // Checked can fire while the XAML is still loading, before later controls exist,
                 // so the combo box is null-checked.
-                if (UnitComboBox != null)
+                if (PercentageComboBox != null)
                 {
-                    UnitComboBox.IsEnabled = true;
+                    PercentageComboBox.IsEnabled = true;
                 }
             }
             catch (Exception ex)
@@ -230,9 +230,9 @@ namespace ImageResizer
             {
                 WidthTextBox.IsEnabled = true;
                 HeightTextBox.IsEnabled = true;
-                if (UnitComboBox != null)
+                if (PercentageComboBox != null)
                 {
-                    UnitComboBox.IsEnabled = false;
+                    PercentageComboBox.IsEnabled = false;
                 }
             }
             catch (Exception ex)
@@ -245,7 +245,7 @@ namespace ImageResizer
         {
             try
             {
-                if (UnitComboBox.SelectedIndex == 8)
+                if (PercentageComboBox.SelectedIndex == 8)
                 {
                     // SelectionChanged fires during loading because of SelectedIndex="0", before
                     // PercentTextBox is created.
